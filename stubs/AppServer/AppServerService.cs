@@ -1,5 +1,5 @@
 // A plain in-memory stand-in for the Kactus application server (WCF service IKNmRnoccWCF), not its logic:
-// it hosts ServiceBridge's own contract over net.tcp with no security and keeps its providers in memory.
+// it hosts ServiceBridge's own contract over net.tcp with transport security and keeps its providers in memory.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -27,7 +27,7 @@ namespace AppServer
         public static ServiceHost Open(int port, string name)
         {
             ServiceHost host = new ServiceHost(typeof(AppServerService));
-            host.AddServiceEndpoint(typeof(IAppServerService), new NetTcpBinding(SecurityMode.None), "net.tcp://localhost:" + port + "/" + name);
+            host.AddServiceEndpoint(typeof(IAppServerService), new NetTcpBinding(SecurityMode.Transport), "net.tcp://localhost:" + port + "/" + name);
             host.Open();
             return host;
         }

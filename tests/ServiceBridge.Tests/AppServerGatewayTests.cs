@@ -47,10 +47,12 @@ namespace ServiceBridge.Tests
         }
 
         [Fact]
-        public void RefusesLoginWithoutPassword()
+        public void RefusesLoginWithoutPasswordOrChannel()
         {
             Assert.Equal(1, Login("", out object dataOut, out string error));
             Assert.Equal("Usuario y clave son obligatorios", error);
+            Restart();
+            Assert.Equal(1, gateway.ProgramLogin(new object[] { "ana", "clave" }, out dataOut, out error));
         }
 
         [Fact]

@@ -11,7 +11,7 @@ namespace ServiceBridge
     [ComVisible(true)]
     public interface IAppServerGateway
     {
-        void Set_Appserver(string valueA, string valueB); 
+        void Set_Appserver(string address, string service); 
         
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError); 
         
@@ -40,8 +40,8 @@ namespace ServiceBridge
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_address;
+        private string g_service;
         
         public AppServerGateway ()
         {
@@ -242,15 +242,15 @@ namespace ServiceBridge
 
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_address, g_service);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1) throw new COMException(g_Txterror);
         }
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string address, string service)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
-            com = new ServiceWrapper<IAppServerService>(valueA, valueB).Channel;
+            g_address = address;
+            g_service = service;
+            com = new ServiceWrapper<IAppServerService>(address, service).Channel;
         }
 
         private void OnChannelFaulted(object sender, EventArgs e)

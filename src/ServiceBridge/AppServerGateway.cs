@@ -83,7 +83,7 @@ namespace ServiceBridge
         {
             if (CommandText == null) CommandText = "";
             if (Params is DBNull) Params = "";
-            object[] p = Params is object[] && !(Params is DBNull) ? (object[])Params : new object[] { Params };
+            object[] p = Params is object[] ? (object[])Params : new object[] { Params };
 
             try
             {
@@ -399,8 +399,7 @@ namespace ServiceBridge
             try
             {
                 Object[] param = (Object[])pDataIN;
-                int intError = com.GenerarRMT(param);
-                return intError;
+                return com.GenerarRMT(param);
             }
             catch (FaultException ex)
             {
